@@ -57,6 +57,7 @@ namespace BN_GIS
             this.treeBN.SelectedImageIndex = 0;
             this.treeBN.Size = new System.Drawing.Size(338, 231);
             this.treeBN.TabIndex = 4;
+            this.treeBN.MouseDown += new System.Windows.Forms.MouseEventHandler(this.treeBN_MouseDown);
             this.mnuBN.Popup += new System.EventHandler(this.mnuBN_Popup);
             //
             // grpBN

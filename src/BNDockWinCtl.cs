@@ -132,6 +132,15 @@ namespace BN_GIS
 			SetupEvents(m_application.Document);
 		}
 
+		private void SetupEvents(IDocument myDocument)
+		{
+			// The document's events close the case when the map document closes.
+			m_docEvents = myDocument as IDocumentEvents_Event;
+			m_docEvents.NewDocument += new IDocumentEvents_NewDocumentEventHandler(OnNewOpenDoc);
+			m_docEvents.OpenDocument += new IDocumentEvents_OpenDocumentEventHandler(OnNewOpenDoc);
+			m_docEvents.CloseDocument += new IDocumentEvents_CloseDocumentEventHandler(OnCloseDoc);
+		}
+
 		void ESRI.ArcGIS.Framework.IDockableWindowDef.OnDestroy()
 		{
 			BNExtension BN;

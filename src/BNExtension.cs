@@ -28,13 +28,15 @@ namespace BN_GIS
         {
             if(ext_bn==null) return;
             if(ext_bn.classifyLayer==null) return;
-            // Only a Yes answer saves; No or Cancel still closes the case below.
+            // Only a Yes answer saves; No closes the case below, and Cancel leaves it open.
             if(ext_bn.IsDirty)
             {
                 System.Windows.Forms.DialogResult dr=System.Windows.Forms.MessageBox.Show("Do you want to save current case...",
                     "BN Classification Extension",System.Windows.Forms.MessageBoxButtons.YesNoCancel,System.Windows.Forms.MessageBoxIcon.Question);
                 if(dr==System.Windows.Forms.DialogResult.Yes)
                     SaveCase(false);                
+                if(dr==System.Windows.Forms.DialogResult.Cancel)
+                    return;
             }
             // ext_dockWin is set whenever a case has been opened or created, which the
             // classifyLayer check above implies.

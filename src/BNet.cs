@@ -126,11 +126,9 @@ namespace BN_GIS
             System.IO.StreamReader reader = new System.IO.StreamReader(filename);
             string data = reader.ReadToEnd();
             reader.Close();
-            // The file text is re-encoded as ASCII before parsing, so any non-ASCII characters in
-            // names or paths become '?' when loaded.
-            System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-            System.IO.MemoryStream memStream = new System.IO.MemoryStream(encoding.GetBytes(data));
-            BNClass bnclass = (BNClass)serializer.Deserialize(memStream);
+            // The file text is parsed as read, so non-ASCII characters in names or paths load
+            // unchanged.
+            BNClass bnclass = (BNClass)serializer.Deserialize(new System.IO.StringReader(data));
             return bnclass;
         }
     }
@@ -473,9 +471,9 @@ namespace BN_GIS
                 bool foundError = false;
                 foreach (TreeNode node in this.components.Nodes)
                 {
-                    // Only non-Classification categories supply evidence; once one variable fails,
-                    // the rest of the row is skipped.
-                    if (node.Text == "Classification" || foundError)
+                    // Only Background and Observation supply evidence (Mediator variables have no
+                    // field); once one variable fails, the rest of the row is skipped.
+                    if (node.Text == "Classification" || node.Text == "Mediator" || foundError)
                         continue;
                     foreach (TreeNode anode in node.Nodes)
                     {

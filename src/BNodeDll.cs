@@ -264,10 +264,11 @@ namespace BN_GIS
         {
             RetractFindings();
 
-            // The mean and stddev use the current culture format, so a comma decimal separator
-            // would change the equation text.
+            // The mean and stddev use the invariant culture, so the decimal separator is always a
+            // point whatever the user's culture.
             StringBuilder equation = new StringBuilder("p(" + Name + ") = NormalDist(" + Name + "," +
-                mean.ToString() + "," + stddev.ToString() + ")");
+                mean.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+                stddev.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")");
             SetNodeEquation_bn(_node, equation);
             char no = '\0';
             // The table is built from 100 samples per parent configuration, with both flags false.

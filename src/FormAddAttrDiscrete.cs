@@ -108,7 +108,9 @@ namespace BN_GIS
                     cboxField.Items.Add(bn.classifyLayer.FeatureClass.Fields.get_Field(i).Name);
             }
             // The certainty list is filled only for non-deterministic nodes; for deterministic
-            // ones it stays disabled.
+            // ones it holds only the empty entry.
+            cboxCert.Items.Clear();
+            cboxCert.Items.Add("");
             if (!selnode.IsDeterministic)
             {
                 lblCert.Enabled = true;

@@ -73,8 +73,7 @@ namespace BN_GIS
 						}
 					}
 				}
-				// With no candidates the combo stays empty and Apply would add a variable with an
-				// empty name.
+				// With no candidates the combo stays empty and Apply adds nothing.
 				if (cboxNode.Items.Count>0)
 					cboxNode.SelectedIndex = 0;
 			}
@@ -185,6 +184,8 @@ namespace BN_GIS
 
 		private void btnattr_accept_Click(object sender, System.EventArgs e)
 		{
+			// Without a node chosen nothing is saved.
+			if (cboxNode.SelectedIndex == -1) return;
 			BNClass bn = (BNClass)this.Tag;
 			if (!isUpdate)
 			{

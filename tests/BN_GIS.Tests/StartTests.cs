@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using ESRI.ArcGIS.esriSystem;
 using Xunit;
@@ -18,6 +21,18 @@ namespace BN_GIS.Tests
             ToolStripMenuItem menu = (ToolStripMenuItem)toolbar.DropDownItems[0];
             Assert.Equal(new[] { "New", "Open", "Save", "Save As", "Close", "Run classify", "Open Netica", "Help" },
                 menu.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray());
+            arcmap.Close();
+        }
+    
+        [Fact]
+        public void HelpWithNoCaseOpensTheCompiledHelpFile()
+        {
+            Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", "true");
+            ArcMap.MainWindow arcmap = Helpers.Start();
+            arcmap.Show();
+            Helpers.Command(arcmap, "Help").PerformClick();
+            string chm = Path.Combine(Path.GetDirectoryName(typeof(BNExtension).Assembly.Location), "BN Classification.chm");
+            Assert.Equal("ITSF", Encoding.ASCII.GetString(File.ReadAllBytes(chm), 0, 4));
             arcmap.Close();
         }
     }

@@ -81,4 +81,43 @@ namespace BN_GIS.Tests
             return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
     }
+
+    // An ArcMap stand-in on a fresh copy of parcels.dbf (three rows, the third without a soil), with
+    // landuse.dne beside it.
+    public abstract class CaseTests : IDisposable
+    {
+        protected string table = Helpers.Data("parcels.dbf");
+        protected string network;
+        protected MainWindow arcmap;
+        protected BNExtension ext;
+
+        protected CaseTests()
+        {
+            network = Path.Combine(Path.GetDirectoryName(table), "landuse.dne");
+            arcmap = Helpers.Start(table);
+            arcmap.Show();
+            ext = Helpers.Extension(arcmap);
+        }
+
+        public void Dispose()
+        {
+            Helpers.Answering(f => DialogResult.No, () => arcmap.Close());
+        }
+
+        protected TreeView Tree
+        {
+            get { return (TreeView)ext.ext_dockWin.UserData; }
+        }
+
+        protected void NewCase()
+        {
+            ext.NewCase(Helpers.Layer(arcmap, "parcels"), network);
+        }
+
+        protected void Add(string category, BNVar var)
+        {
+            Tree.SelectedNode = Tree.Nodes.Cast<TreeNode>().First(n => n.Text == category);
+            ext.ext_bn.AddAttr(var);
+        }
+    }
 }

@@ -8,44 +8,9 @@ using Xunit;
 
 namespace BN_GIS.Tests
 {
-    // The jobs through the ArcMap stand-in, the extension and its commands, on parcels.dbf (three
-    // rows, the third without a soil) and landuse.dne.
-    public class JobTests : IDisposable
+    // The jobs through the ArcMap stand-in, the extension and its commands.
+    public class JobTests : CaseTests
     {
-        private string table = Helpers.Data("parcels.dbf");
-        private string network;
-        private MainWindow arcmap;
-        private BNExtension ext;
-
-        public JobTests()
-        {
-            network = Path.Combine(Path.GetDirectoryName(table), "landuse.dne");
-            arcmap = Helpers.Start(table);
-            arcmap.Show();
-            ext = Helpers.Extension(arcmap);
-        }
-
-        public void Dispose()
-        {
-            Helpers.Answering(f => DialogResult.No, () => arcmap.Close());
-        }
-
-        private TreeView Tree
-        {
-            get { return (TreeView)ext.ext_dockWin.UserData; }
-        }
-
-        private void NewCase()
-        {
-            ext.NewCase(Helpers.Layer(arcmap, "parcels"), network);
-        }
-
-        private void Add(string category, BNVar var)
-        {
-            Tree.SelectedNode = Tree.Nodes.Cast<TreeNode>().First(n => n.Text == category);
-            ext.ext_bn.AddAttr(var);
-        }
-
         private static string Texts(TreeView tree)
         {
             return string.Join(";", tree.Nodes.Cast<TreeNode>().Select(n =>

@@ -6,12 +6,12 @@ namespace ESRI.ArcGIS.Carto
 {
     public interface ILayer
     {
-        string Name { get; set; }
+        string Name { get; }
     }
 
     public interface IFeatureLayer : ILayer
     {
-        IFeatureClass FeatureClass { get; set; }
+        IFeatureClass FeatureClass { get; }
     }
 
     public interface IEnumLayer

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -83,12 +84,39 @@ namespace BN_GIS.Tests
         }
 
         [Fact]
+        public void EnterExpectedValueWorksWhereTheDecimalSeparatorIsAComma()
+        {
+            BNetDll net = Open();
+            net.Compile();
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                net.GetNode("D").EnterExpectedValue(12.5, 2.5);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+            // The normal distribution's mass over [0, 10) and [10, 20], normalised.
+            Assert.Equal(0.158869, net.GetNode("D").GetBelief(0), 5);
+            double mean, stddev;
+            net.GetNode("D").GetExpectedValue(out mean, out stddev);
+            Assert.Equal(5 * 0.158869 + 15 * 0.841131, mean, 4);
+        }
+
+        [Fact]
         public void GetNodeAndEngineErrors()
         {
             BNetDll none = new BNetDll(netica);
             Assert.Null(none.GetNode("A"));
             Exception missing = Assert.Throws<Exception>(() => none.Open(Helpers.Data("missing.dne")));
             Assert.Contains("missing.dne", missing.Message);
+            // Without a licence only nets of up to 15 nodes open.
+            string large = Helpers.Data("large.dne");
+            File.WriteAllText(large, "bnet large {\n" + string.Concat(Enumerable.Range(0, 16).Select(i =>
+                "node N" + i + " { kind = NATURE; discrete = TRUE; states = (s0, s1); parents = (); };\n")) + "};\n");
+            Assert.Contains("limited mode", Assert.Throws<Exception>(() => none.Open(large)).Message);
 
             BNetDll net = Open();
             Assert.Throws<Exception>(() => net.GetNode("Z"));

@@ -8,9 +8,7 @@ namespace ESRI.ArcGIS.Geodatabase
         esriFieldTypeSingle = 2,
         esriFieldTypeDouble = 3,
         esriFieldTypeString = 4,
-        esriFieldTypeDate = 5,
-        esriFieldTypeOID = 6,
-        esriFieldTypeGeometry = 7
+        esriFieldTypeDate = 5
     }
 
     public interface IField

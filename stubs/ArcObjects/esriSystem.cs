@@ -3,9 +3,7 @@ namespace ESRI.ArcGIS.esriSystem
 {
     public enum esriExtensionState
     {
-        esriESEnabled = 1,
-        esriESDisabled = 2,
-        esriESUnavailable = 4
+        esriESEnabled = 1
     }
 
     public interface UID

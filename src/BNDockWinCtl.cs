@@ -275,6 +275,7 @@ namespace BN_GIS
 				// The parent group's Tag is cleared along with removing the node from the tree.
 				treeBN.SelectedNode.Parent.Tag = null;
 				treeBN.SelectedNode.Remove();
+				((BNClass)treeBN.Tag).IsDirty = true;
 			}
 		}
 

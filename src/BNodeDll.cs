@@ -217,17 +217,24 @@ namespace BN_GIS
         }
 
         /// <summary>
-        /// Enters the state, then rewrites the beliefs: the state with belief exactly 1.0 gets the
-        /// certainty, and each other state gets an equal share of the rest. With 4 states and
-        /// certainty 0.7, the others get 0.1 each.
+        /// Gives the node an even table, enters the state, then rewrites the beliefs: the state with
+        /// belief exactly 1.0 gets the certainty, and each other state gets an equal share of the
+        /// rest. With 4 states and certainty 0.7, the others get 0.1 each.
         /// </summary>
         public void EnterFinding(object state, float certainty)
         {
             // assert that the state is named; set remaining probabilities to 1 - certainty
 
-            EnterFinding(state);
-
             int num_states = GetNodeNumberStates_bn(_node);
+
+            // The even table keeps the beliefs read below the finding's own: a table left by an
+            // earlier certainty of 1 would give the finding a probability of 0.
+            float[] beliefs = new float[num_states];
+            for (int i = 0; i < num_states; i++)
+                beliefs[i] = 1.0f / num_states;
+            SetProbs(null, beliefs);
+
+            EnterFinding(state);
 
             // With one state or none there is nothing left to share, and the division below would
             // fail.
@@ -235,7 +242,7 @@ namespace BN_GIS
                 return;
 
             float uncertain = (1 - certainty) / (num_states-1);
-            float[] beliefs = GetBeliefs();
+            beliefs = GetBeliefs();
             for (int i = 0; i < num_states; i++)
             {
                 if (beliefs[i] == 1.0)

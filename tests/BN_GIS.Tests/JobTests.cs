@@ -93,6 +93,23 @@ namespace BN_GIS.Tests
         }
 
         [Fact]
+        public void RemoveAfterSaveMakesCloseAskToSave()
+        {
+            NewCase();
+            Add("Background", new BNDiscreteVar { name = "Soil", state = "SOIL" });
+            ext.ext_bn.casefilename = Path.Combine(Path.GetDirectoryName(table), "case.cxml");
+            Helpers.Command(arcmap, "Save").PerformClick();
+            Tree.SelectedNode = Tree.Nodes[0].Nodes[0];
+            typeof(ContextMenu).GetMethod("OnPopup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(Tree.ContextMenu, new object[] { EventArgs.Empty });
+            MenuItem remove = Tree.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Remove");
+            Helpers.Answering(f => DialogResult.Yes, () => remove.PerformClick());
+            Assert.Empty(Tree.Nodes[0].Nodes);
+            var messages = Helpers.Answering(f => DialogResult.No, () => Helpers.Command(arcmap, "Close").PerformClick());
+            Assert.Equal("Do you want to save current case...", messages.Single());
+        }
+
+        [Fact]
         public void RunClassifyWritesStatesCertaintiesAndPercentages()
         {
             NewCase();

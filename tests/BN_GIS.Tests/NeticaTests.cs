@@ -79,6 +79,11 @@ namespace BN_GIS.Tests
             float[] probs = b.GetProbs(null);
             Assert.Equal(new[] { 0.15, 0.15, 0.7 }, probs.Select(p => Math.Round(p, 5)).ToArray());
             Assert.Equal(probs, b.GetBeliefs());
+            // A certainty of 1 on one row leaves no finding of probability 0 for the next.
+            BNodeDll a = net.GetNode("A");
+            a.EnterFinding((object)"a1", 1.0f);
+            a.EnterFinding((object)"a2", 0.9f);
+            Assert.Equal(new[] { 0.1, 0.9 }, a.GetBeliefs().Select(p => Math.Round(p, 5)).ToArray());
             // A node with parents has no single row to rewrite.
             Assert.Throws<Exception>(() => net.GetNode("C").EnterFinding((object)"yes", 0.9f));
         }

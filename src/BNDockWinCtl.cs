@@ -149,7 +149,7 @@ namespace BN_GIS
 			BN = m_application.FindExtensionByCLSID(bnUID) as BNExtension;
 			// The case is closed only when the extension still holds a network, before the control
 			// is disposed.
-			if (BN.ext_bn != null) BN.CloseCase();
+			if (BN != null && BN.ext_bn != null) BN.CloseCase();
 			base.Dispose();
 		}
 
@@ -243,6 +243,7 @@ namespace BN_GIS
 			FormAddAttrDiscrete FormAddAttr = new FormAddAttrDiscrete(BN_Class);
 			// Expanding the selected node on OK shows the newly added child under its group.
 			if (FormAddAttr.ShowDialog() == DialogResult.OK) treeBN.SelectedNode.Expand();
+			FormAddAttr.Dispose();
 		}
 
 		private void AddAttrContinuousComponent(Object sender, System.EventArgs e)
@@ -250,6 +251,7 @@ namespace BN_GIS
 			BNClass BN_Class = (BNClass)treeBN.Tag;
 			FormAddAttrContinuous FormAddAttr = new FormAddAttrContinuous(BN_Class);
 			if (FormAddAttr.ShowDialog() == DialogResult.OK) treeBN.SelectedNode.Expand();
+			FormAddAttr.Dispose();
 		}
 
 		private void AddNodeComponent(Object sender, System.EventArgs e)
@@ -257,6 +259,7 @@ namespace BN_GIS
 			BNClass BN_Class = (BNClass)treeBN.Tag;
 			FormAddNode FormAddNode = new FormAddNode(BN_Class);
 			if (FormAddNode.ShowDialog() == DialogResult.OK) treeBN.SelectedNode.Expand();
+			FormAddNode.Dispose();
 		}
 
 		private void AddAttrPercentComponent(Object sender, System.EventArgs e)
@@ -264,6 +267,7 @@ namespace BN_GIS
 			BNClass BN_Class = (BNClass)treeBN.Tag;
 			FormAddAttrPercent FormAddAttr = new FormAddAttrPercent(BN_Class);
 			if (FormAddAttr.ShowDialog() == DialogResult.OK) treeBN.SelectedNode.Expand();
+			FormAddAttr.Dispose();
 		}
 
 		private void DelAttrComponent(Object sender, System.EventArgs e)
@@ -284,6 +288,7 @@ namespace BN_GIS
 			BNClass BN_Class = (BNClass)treeBN.Tag;
 			FormTable FormTable = new FormTable(BN_Class);
 			FormTable.ShowDialog();
+			FormTable.Dispose();
 		}
 
 		private void showMessage(object sender, System.EventArgs e)

@@ -250,7 +250,7 @@ namespace BN_GIS
 
 		/// <summary>
 		/// Values are normalised by their sum before use: fields 20, 30, 50 give 0.2, 0.3, 0.5. Any
-		/// empty field skips the row.
+		/// empty field, or a sum of zero, skips the row.
 		/// </summary>
 		public override bool EnterData(IRow row)
 		{
@@ -264,6 +264,8 @@ namespace BN_GIS
 				fpercent[i] = Convert.ToSingle(fpct);
 				tot += fpercent[i];
 			}
+			if (tot == 0)
+				return false;
 
 			float[] percent = new float[cl_pctfld.Length];
 			for (int i=0; i<(int)cl_pctfld.Length; i++)

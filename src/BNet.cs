@@ -184,7 +184,8 @@ namespace BN_GIS
         ~BNClass()
         {
             // Finalizer closes the network if still open; it runs on the finalizer thread, so it
-            // also touches the TreeView from that thread.
+            // lets go of the TreeView, which belongs to the UI thread, without clearing it.
+            this.components = null;
             if (!IsClosed()) CloseBNet();
         }
 
@@ -376,6 +377,8 @@ namespace BN_GIS
             }
             catch
             {
+                // The network that failed to open is dropped, whatever the answer below.
+                this.netNetica = null;
                 DialogResult dr = MessageBox.Show("Netica BN file '" + this.bnfilename + "' not found, do you want to find by other name...",
                   "BN Classification Extension", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (dr == DialogResult.Yes)

@@ -32,8 +32,7 @@ namespace BN_GIS
             System.IntPtr file);
 
         [DllImport("Netica.dll")]
-        [return: MarshalAs(UnmanagedType.LPStr)]
-        public static extern string GetNetName_bn(System.IntPtr net);
+        public static extern System.IntPtr GetNetName_bn(System.IntPtr net);
 
         [DllImport("Netica.dll")]
         public static extern int SetNetAutoUpdate_bn(
@@ -78,8 +77,7 @@ namespace BN_GIS
             System.IntPtr after);
 
         [DllImport("Netica.dll")]
-        [return: MarshalAs(UnmanagedType.LPStr)]
-        private static extern string ErrorMessage_ns(
+        private static extern System.IntPtr ErrorMessage_ns(
             System.IntPtr error);
 
         /// <summary>
@@ -108,10 +106,9 @@ namespace BN_GIS
             _net = System.IntPtr.Zero;
 
             string message;
-            // Any error pending at finalization is raised here, on the finalizer thread rather
-            // than the caller's.
-            if (CheckError(out message))
-                throw new Exception(message);
+            // Any error pending at finalization is cleared here, not raised: an exception on the
+            // finalizer thread would end the whole process.
+            CheckError(out message);
         }
 
         public void Open(string name)
@@ -156,7 +153,7 @@ namespace BN_GIS
         {
             get
             {
-                return GetNetName_bn(_net); 
+                return Marshal.PtrToStringAnsi(GetNetName_bn(_net)); 
             }
 
         }
@@ -255,7 +252,8 @@ namespace BN_GIS
             if (err == System.IntPtr.Zero)
                 return false;
 
-            message = ErrorMessage_ns(err);
+            // The engine owns the message text, so it is copied and never freed here.
+            message = Marshal.PtrToStringAnsi(ErrorMessage_ns(err));
             ClearErrors_ns(_app._env, 5);
 
             return true;

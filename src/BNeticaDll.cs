@@ -25,9 +25,9 @@ namespace BN_GIS
         ~BNeticaDll()
         {
             StringBuilder mesg = new StringBuilder(256);
-            // Shuts Netica down when the object is finalized, on the finalizer thread.
-            int status = CloseNetica_bn(_env, mesg);
-            if (status < 0) throw new Exception(mesg.ToString());
+            // Shuts Netica down when the object is finalized, on the finalizer thread, where a
+            // failure is not raised: an exception there would end the whole process.
+            CloseNetica_bn(_env, mesg);
         }
 
         [DllImport("Netica.dll")]

@@ -37,8 +37,7 @@ namespace BN_GIS
     public class BNodeDll
     {
         [DllImport("Netica.dll")]
-        [return: MarshalAs(UnmanagedType.LPStr)]
-        public static extern string GetNodeName_bn(System.IntPtr node);
+        public static extern System.IntPtr GetNodeName_bn(System.IntPtr node);
 
         [DllImport("Netica.dll")]
         public static extern int GetNodeNumberStates_bn(System.IntPtr node);
@@ -49,8 +48,7 @@ namespace BN_GIS
             System.IntPtr node);
 
         [DllImport("Netica.dll")]
-        [return: MarshalAs(UnmanagedType.LPStr)]
-        public static extern string GetNodeStateName_bn(
+        public static extern System.IntPtr GetNodeStateName_bn(
             IntPtr node,
             int state);
 
@@ -138,7 +136,8 @@ namespace BN_GIS
         {
             get
             {
-                return GetNodeName_bn(_node);
+                // The engine owns the name, so it is copied and never freed here.
+                return Marshal.PtrToStringAnsi(GetNodeName_bn(_node));
             }
         }
 
@@ -302,7 +301,7 @@ namespace BN_GIS
 
         public string StateName(int state)
         {
-            return GetNodeStateName_bn(_node, state);
+            return Marshal.PtrToStringAnsi(GetNodeStateName_bn(_node, state));
         }
 
         public float GetBelief(int state)

@@ -107,10 +107,12 @@ namespace BN_GIS
                     || (bn.classifyLayer.FeatureClass.Fields.get_Field(i).Type == esriFieldType.esriFieldTypeString))
                     cboxField.Items.Add(bn.classifyLayer.FeatureClass.Fields.get_Field(i).Name);
             }
-            // The certainty list is filled only for non-deterministic nodes; for deterministic
-            // ones it holds only the empty entry.
+            // The certainty list is filled and enabled only for non-deterministic nodes; for
+            // deterministic ones it holds only the empty entry.
             cboxCert.Items.Clear();
             cboxCert.Items.Add("");
+            lblCert.Enabled = false;
+            cboxCert.Enabled = false;
             if (!selnode.IsDeterministic)
             {
                 lblCert.Enabled = true;
@@ -143,13 +145,15 @@ namespace BN_GIS
                 }
                 else
                 {
-                    cboxField.SelectedIndex = 0;
+                    if (cboxField.Items.Count > 0)
+                        cboxField.SelectedIndex = 0;
                     cboxCert.SelectedIndex = 0;
                 }
             }
             else
             {
-                cboxField.SelectedIndex = 0;
+                if (cboxField.Items.Count > 0)
+                    cboxField.SelectedIndex = 0;
                 cboxCert.SelectedIndex = 0;
             }
         }

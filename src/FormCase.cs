@@ -223,6 +223,7 @@ namespace BN_GIS
 				bnFile = dlg.FileName;
 				lblFile.Text = Path.GetFileName(bnFile);
 			}
+			dlg.Dispose();
 			// Re-evaluated after every browse, so cancelling keeps any earlier choice.
 			btnAccept.Enabled = (classifyLayer!=null && bnFile!="");
 		}

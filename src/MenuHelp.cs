@@ -59,10 +59,10 @@ namespace BN_GIS
             Assembly executingAssembly = Assembly.GetExecutingAssembly();
             // The help file is looked up next to the add-in assembly, not the working directory.
             DirectoryInfo di = Directory.GetParent(executingAssembly.Location);
-            // The dockable window's UserData is cast to a TreeView; any other type, or no window
-            // before a case was created or opened, gives null here.
+            // The dockable window's UserData is cast to a TreeView; any other type, no extension,
+            // or no window before a case was created or opened, gives null here.
             System.Windows.Forms.TreeView tv = null;
-            if (ext.ext_dockWin != null) tv = ext.ext_dockWin.UserData as System.Windows.Forms.TreeView;
+            if (ext != null && ext.ext_dockWin != null) tv = ext.ext_dockWin.UserData as System.Windows.Forms.TreeView;
             // Opens the compiled help file from the add-in folder; the file name must match the
             // installed one exactly.
             System.Windows.Forms.Help.ShowHelp(tv, di.FullName + "\\BN Classification.chm");

@@ -53,10 +53,10 @@ namespace BN_GIS
             UID id = new UIDClass();
             id.Value = "{35D02EBF-08C0-4c24-B6CE-566A960CE18E}";
             BNExtension ext = m_application.FindExtensionByCLSID(id) as BNExtension;
-            // Starts empty so that no loaded network and an empty bnfilename give the same
-            // message.
+            // Starts empty so that no extension, no loaded network and an empty bnfilename give
+            // the same message.
             string filename = "";
-            if (ext.ext_bn!=null) filename = ext.ext_bn.bnfilename;
+            if (ext!=null && ext.ext_bn!=null) filename = ext.ext_bn.bnfilename;
             if (filename=="")
                 MessageBox.Show("No BN file open...");
             else

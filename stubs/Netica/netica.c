@@ -6,7 +6,8 @@
  * No licence key is valid here, so it always runs as Netica does without one, in limited mode:
  * nets of more than 15 nodes are refused. Nets are read from and written to .dne text files;
  * beliefs are the exact posteriors, found by enumerating the joint distribution.
- * Strings returned to the wrapper are malloc'ed copies, since Mono frees them.
+ * Strings returned to the wrapper are the engine's own, as Netica's are: the caller copies them and
+ * frees none.
  */
 #include <ctype.h>
 #include <math.h>
@@ -99,9 +100,9 @@ report_ns *GetError_ns(environ_ns *env, int severity, report_ns *after)
     return r;
 }
 
-char *ErrorMessage_ns(report_ns *error)
+const char *ErrorMessage_ns(report_ns *error)
 {
-    return copy(error->mesg);
+    return error->mesg;
 }
 
 void ClearErrors_ns(environ_ns *env, int severity)
@@ -181,9 +182,9 @@ static void changed(node_bn *node)
     node->net->beliefs_ok = 0;
 }
 
-char *GetNodeName_bn(const node_bn *node)
+const char *GetNodeName_bn(const node_bn *node)
 {
-    return copy(node->name);
+    return node->name;
 }
 
 int GetNodeNumberStates_bn(const node_bn *node)
@@ -199,13 +200,13 @@ int GetStateNamed_bn(const char *name, const node_bn *node)
     return UNDEF_STATE;
 }
 
-char *GetNodeStateName_bn(const node_bn *node, int state)
+const char *GetNodeStateName_bn(const node_bn *node, int state)
 {
     if (state < 0 || state >= node->num_states) {
         report(node->net->env, ERROR_ERR, "GetNodeStateName_bn: state %d out of range for node %s", state, node->name);
-        return copy("");
+        return "";
     }
-    return copy(node->states ? node->states[state] : "");
+    return node->states ? node->states[state] : "";
 }
 
 int GetNodeType_bn(const node_bn *node)
@@ -489,9 +490,9 @@ int DeleteNet_bn(net_bn *net)
     return 0;
 }
 
-char *GetNetName_bn(const net_bn *net)
+const char *GetNetName_bn(const net_bn *net)
 {
-    return copy(net->name);
+    return net->name;
 }
 
 const nodelist_bn *GetNetNodes_bn(const net_bn *net)

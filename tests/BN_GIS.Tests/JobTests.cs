@@ -80,6 +80,21 @@ namespace BN_GIS.Tests
         }
 
         [Fact]
+        public void OpenWithTheNetworkGoneAndNoOtherFileLeavesTheCaseWithoutANetwork()
+        {
+            NewCase();
+            string file = Path.Combine(Path.GetDirectoryName(table), "case.cxml");
+            ext.ext_bn.casefilename = file;
+            Helpers.Command(arcmap, "Save").PerformClick();
+            Helpers.Command(arcmap, "Close").PerformClick();
+            File.Delete(network);
+            var messages = Helpers.Answering(f => DialogResult.No, () => ext.OpenCase(file));
+            Assert.StartsWith("Netica BN file '" + network + "' not found", messages.Single());
+            Assert.True(ext.ext_bn.netNetica == null);
+            Assert.False(((Control)arcmap.DockableWindows[0].Def).Visible);
+        }
+
+        [Fact]
         public void CloseWithChangesAsksToSaveAndCancelKeepsTheCase()
         {
             NewCase();
@@ -142,9 +157,28 @@ namespace BN_GIS.Tests
         }
 
         [Fact]
+        public void RunSkipsARowWhosePercentagesAreAllZero()
+        {
+            DbfTable parcels = (DbfTable)Helpers.Layer(arcmap, "parcels").FeatureClass;
+            object[] values = parcels.Record(1);
+            values[parcels.FindField("PGOOD")] = values[parcels.FindField("PPOOR")] = (short)0;
+            parcels.Write(1, values);
+            NewCase();
+            Add("Background", new BNAttrPercent { name = "Drain", percentfield = new[] { "PGOOD", "PPOOR" } });
+            Add("Classification", new BNDiscreteVar { name = "Crop", state = "CROP" });
+            var messages = Helpers.Answering(f => DialogResult.OK, () => Helpers.Command(arcmap, "Run classify").PerformClick());
+            Assert.Equal("Classification completed (1 rows had missing or wrong data and were skipped...)", messages.Single());
+            Assert.Equal("-", new DbfTable(table).Record(1)[parcels.FindField("CROP")]);
+        }
+
+        [Fact]
         public void OpenNeticaWithNoCaseSaysSo()
         {
             var messages = Helpers.Answering(f => DialogResult.OK, () => Helpers.Command(arcmap, "Open Netica").PerformClick());
+            Assert.Equal("No BN file open...", messages.Single());
+            // Without the extension loaded, too.
+            arcmap.Extensions.Clear();
+            messages = Helpers.Answering(f => DialogResult.OK, () => Helpers.Command(arcmap, "Open Netica").PerformClick());
             Assert.Equal("No BN file open...", messages.Single());
         }
 

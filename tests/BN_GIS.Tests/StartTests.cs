@@ -33,6 +33,9 @@ namespace BN_GIS.Tests
             Helpers.Command(arcmap, "Help").PerformClick();
             string chm = Path.Combine(Path.GetDirectoryName(typeof(BNExtension).Assembly.Location), "BN Classification.chm");
             Assert.Equal("ITSF", Encoding.ASCII.GetString(File.ReadAllBytes(chm), 0, 4));
+            // Help needs no extension.
+            arcmap.Extensions.Clear();
+            Helpers.Command(arcmap, "Help").PerformClick();
             arcmap.Close();
         }
     }
